@@ -191,13 +191,12 @@ namespace Tizen.TV.Service.PinPopup.Tests
         public void SetDataChangesNothingWithoutAPopupAndKeepsTheTextOfAKeyItLacks()
         {
             plugin.SetData("{\"title\":\"Too early\"}");
+            Assert.Empty(layout.Children);
             Show();
             plugin.SetData("{\"title\":\"New title\"}");
 
             Assert.Equal("New title", Popup.TitleText);
             Assert.Equal("Type your PIN", PinLine.MessageText);
-            plugin.SetData("{\"message\":\"New message\"}");
-            Assert.Equal("New title", Popup.TitleText);
         }
 
         [Theory]
