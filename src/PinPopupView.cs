@@ -66,6 +66,7 @@ namespace Tizen.TV.Service.PinPopup
             if (bgView != null && popup != null)
             {
                 bgView.Add(popup);
+                bgView.KeyEvent -= KeyEventHandler;
                 bgView.KeyEvent += KeyEventHandler;
                 bgView.UpdateLayout();
             }

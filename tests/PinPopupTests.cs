@@ -148,11 +148,14 @@ namespace Tizen.TV.Service.PinPopup.Tests
         public void BackAndHomeHideThePopupAndOtherKeysPassOn(string key)
         {
             Show();
+            Show();
 
             Assert.False(FocusManager.Instance.FeedKey("Red"));
             Assert.True(FocusManager.Instance.FeedKey(key));
             Assert.Equal("event_pin_popup_hidden", (string)NextEvent()["eventType"]);
             Assert.Empty(layout.Children);
+            FocusManager.Instance.SetCurrentFocusView(layout);
+            Assert.False(FocusManager.Instance.FeedKey(key));
         }
 
         [Fact]
