@@ -152,8 +152,8 @@ namespace Tizen.TV.Service.PinPopup
             }
             pinLine = new Pin1Line("C_PIN1Line_01", 4);
             string paymentPin = Vconf.GetString("db/menu/system/change_pin");
-            // The stored PIN picks the line height: 34 if it contains "21", otherwise 19.
-            if (!string.IsNullOrEmpty(paymentPin) && paymentPin.Contains("21"))
+            // The line height is 34 if a system PIN is stored, otherwise 19.
+            if (!string.IsNullOrEmpty(paymentPin))
             {
                 pinLine.UnitSize = new UnitSize(CommonDefines.PIN_POPUP_PIN1LINE_W, CommonDefines.PIN_POPUP_PIN1LINE_H);
             }

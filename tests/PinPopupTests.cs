@@ -203,11 +203,14 @@ namespace Tizen.TV.Service.PinPopup.Tests
         }
 
         [Theory]
-        [InlineData("4213", 34)]
-        [InlineData("1234", 19)]
-        public void ThePinLineIsTallerWhenTheStoredPinContains21(string storedPin, int height)
+        [InlineData("1234", 34)]
+        [InlineData(null, 19)]
+        public void ThePinLineIsTallerWhenASystemPinIsStored(string storedPin, int height)
         {
-            StorePin(storedPin);
+            if (storedPin != null)
+            {
+                StorePin(storedPin);
+            }
             Show();
 
             Assert.Equal(109, PinLine.UnitSize.Width);
