@@ -398,6 +398,7 @@ namespace Tizen.TV.Service.PinPopup
             PopupCallBack = null;
             callerName = "";
             StopTimer();
+            StopDelayTimer();
         }
     }
 }
