@@ -20,6 +20,7 @@ namespace Tizen.TV.Service.PinPopup.Tests
         private const string Request = "{\"popupType\":\"parental\",\"title\":\"Enter PIN\",\"message\":\"Type your PIN\",\"buttonText\":\"Cancel\"";
         private readonly Layout layout = new Layout();
         private readonly BlockingCollection<JObject> events = new BlockingCollection<JObject>();
+        private readonly MainLoop loop = new MainLoop();
         private readonly string vconfRoot = Path.Combine(Path.GetTempPath(), "vconf-" + Guid.NewGuid());
         private readonly UIPlugIn plugin = (UIPlugIn)Activator.CreateInstance(Type.GetType("Tizen.TV.Service.PinPopup.PinPopupPlugin, PinPopup"));
 
@@ -43,18 +44,31 @@ namespace Tizen.TV.Service.PinPopup.Tests
         private PinBase PinLine => (PinBase)Assert.Single(Popup.Children);
 
         /// <summary>Shows a request with the given extra keys and returns the shown event. Timers
-        /// tick on their own threads, not on xunit's SynchronizationContext.</summary>
+        /// tick on this thread's main loop, as in the host.</summary>
         private JObject Show(string extra = ",\"pinCode\":\"1234\"")
         {
-            SynchronizationContext.SetSynchronizationContext(null);
+            SynchronizationContext.SetSynchronizationContext(loop);
             plugin.Show(Request + extra + "}");
             return NextEvent();
         }
 
+        /// <summary>Runs the main loop until an event comes.</summary>
         private JObject NextEvent()
         {
-            Assert.True(events.TryTake(out JObject next, 5000), "no event came");
+            JObject next;
+            while (!events.TryTake(out next))
+            {
+                Assert.True(loop.Queue.TryTake(out Action work, 5000), "no event came");
+                work();
+            }
             return next;
+        }
+
+        private sealed class MainLoop : SynchronizationContext
+        {
+            public readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback work, object state) => Queue.Add(() => work(state));
         }
 
         private static void Keys(params string[] names)
