@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -19,14 +20,14 @@ namespace Tizen.TV.Service.PinPopup.Tests
     {
         private const string Request = "{\"popupType\":\"parental\",\"title\":\"Enter PIN\",\"message\":\"Type your PIN\",\"buttonText\":\"Cancel\"";
         private readonly Layout layout = new Layout();
-        private readonly BlockingCollection<JObject> events = new BlockingCollection<JObject>();
+        private readonly Queue<JObject> events = new Queue<JObject>();
         private readonly MainLoop loop = new MainLoop();
         private readonly string vconfRoot = Path.Combine(Path.GetTempPath(), "vconf-" + Guid.NewGuid());
         private readonly UIPlugIn plugin = (UIPlugIn)Activator.CreateInstance(Type.GetType("Tizen.TV.Service.PinPopup.PinPopupPlugin, PinPopup"));
 
         public PinPopupTests()
         {
-            plugin.Init(layout, "test", (sender, data) => events.Add((JObject)data));
+            plugin.Init(layout, "test", (sender, data) => events.Enqueue((JObject)data));
         }
 
         public void Dispose()
@@ -56,7 +57,7 @@ namespace Tizen.TV.Service.PinPopup.Tests
         private JObject NextEvent()
         {
             JObject next;
-            while (!events.TryTake(out next))
+            while (!events.TryDequeue(out next))
             {
                 Assert.True(loop.Queue.TryTake(out Action work, 5000), "no event came");
                 work();
@@ -191,7 +192,7 @@ namespace Tizen.TV.Service.PinPopup.Tests
             plugin.Show(Request + "}");
             Assert.Empty(events);
             Assert.Empty(layout.Children);
-            plugin.Init(layout, "test", (sender, data) => events.Add((JObject)data));
+            plugin.Init(layout, "test", (sender, data) => events.Enqueue((JObject)data));
             Assert.Equal("event_pin_popup_shown", (string)Show()["eventType"]);
         }
 
