@@ -13,7 +13,7 @@ namespace Tizen.TV.Service.PinPopup
     /// </summary>
     class PinPopupPlugin : UIPlugIn
     {
-        public PinPopupPlugin() : base()
+        public PinPopupPlugin()
         {
             PluginLogger.I("PinPopupPlugin constructor");
         }

@@ -192,7 +192,7 @@ namespace Tizen.TV.Service.PinPopup
                         incode[cnt] = Pins[cnt].ToString();
                     }
                 }
-                string inCode = incode[0].ToString() + incode[1].ToString() + incode[2].ToString() + incode[3].ToString();
+                string inCode = incode[0] + incode[1] + incode[2] + incode[3];
                 PluginLogger.I(" user input password length is = " + inCode.Length);
                 if (inCode == pinCode)
                 {
@@ -209,7 +209,7 @@ namespace Tizen.TV.Service.PinPopup
 
         private void ButtonEventHandler(object sender, PopupBase.ButtonEventArgs e)
         {
-            PluginLogger.I($" ");
+            PluginLogger.I(" ");
             PopupBase source = sender as PopupBase;
             // ButtonSelected means focus moved to the button. It restarts the timer, but a click
             // does not.
