@@ -151,9 +151,9 @@ namespace Tizen.TV.Service.PinPopup
                 return;
             }
             pinLine = new Pin1Line("C_PIN1Line_01", 4);
-            string paymentPin = Vconf.GetString("db/menu/system/change_pin");
+            string systemPin = Vconf.GetString("db/menu/system/change_pin");
             // The line height is 34 if a system PIN is stored, otherwise 19.
-            if (!string.IsNullOrEmpty(paymentPin))
+            if (!string.IsNullOrEmpty(systemPin))
             {
                 pinLine.UnitSize = new UnitSize(CommonDefines.PIN_POPUP_PIN1LINE_W, CommonDefines.PIN_POPUP_PIN1LINE_H);
             }
