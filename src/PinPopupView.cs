@@ -179,20 +179,20 @@ namespace Tizen.TV.Service.PinPopup
         {
             PluginLogger.I(" index " + index);
             StartTimer(mSeconds);
-            string[] incode = { "", "", "", "" };
+            string[] digits = { "", "", "", "" };
             if (index == 4)
             {
-                int[] Pins = (sender as PinBase)?.GetInputtedPins();
-                if (Pins != null && Pins.Length == 4)
+                int[] pins = (sender as PinBase)?.GetInputtedPins();
+                if (pins != null && pins.Length == 4)
                 {
-                    for (int cnt = 0; cnt < Pins.Length; cnt++)
+                    for (int cnt = 0; cnt < pins.Length; cnt++)
                     {
                         // Digits are joined in order, e.g. {1,2,3,4} gives "1234", and compared
                         // with pinCode as a string.
-                        incode[cnt] = Pins[cnt].ToString();
+                        digits[cnt] = pins[cnt].ToString();
                     }
                 }
-                string inCode = incode[0] + incode[1] + incode[2] + incode[3];
+                string inCode = digits[0] + digits[1] + digits[2] + digits[3];
                 PluginLogger.I(" user input password length is = " + inCode.Length);
                 if (inCode == pinCode)
                 {
